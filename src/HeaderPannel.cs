@@ -91,7 +91,7 @@ public class HeaderPannel : MonoBehaviour, IThemeObserver
     {
         var image = new ImageLoader();
         //Get avatar of provided userid
-        string url = $"https://connect.example/wp-json/buddyboss/v1/members/{userId}/avatar";
+        string url = $"{Singleton<APIConfig>.Instance.GetEndpoint("members")}{userId}/avatar";
         Singleton<APIManager>.Instance.GetRequest(url, null, (onSuccess) =>
         {
             Avatar avatarRes = JsonConvert.DeserializeObject<Avatar>(Encoding.UTF8.GetString(onSuccess));

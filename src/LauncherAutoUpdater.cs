@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>
 {
@@ -356,7 +357,8 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>
             FileName = "cmd.exe",
             Arguments = $"/C \"{updaterScriptPath}\"",
             UseShellExecute = true,
-            Verb = "runas",
+            // Elevation is asked for on Windows only; elsewhere .NET refuses any verb but "open".
+            Verb = OperatingSystem.IsWindows() ? "runas" : "",
             WindowStyle = ProcessWindowStyle.Normal,
             CreateNoWindow = true,
         });
