@@ -58,10 +58,17 @@ public abstract class LauncherTest : IDisposable
     }
 
     /// <summary>Builds the scene and waits for the catalogue and its pictures.</summary>
-    protected void Start(float seconds = 0.8f)
+    protected static void Start()
     {
         LauncherScene.Build();
-        Player.Wait(seconds);
+        WaitFor(() => Line("Canvas/ExploreTab/Information") is string info && !info.EndsWith("\"\"")
+            && Screen.Where(l => l.Contains("/Picture colour")).All(l => l.Contains(" picture ")));
+    }
+
+    /// <summary>Runs the frames until the condition holds, for 8 seconds at most.</summary>
+    protected static void WaitFor(Func<bool> condition)
+    {
+        for (int i = 0; i < 160 && !condition(); i++) Player.Wait(0.05f);
     }
 
     protected static void Do(params string[] commands)
