@@ -177,7 +177,7 @@ namespace UnityEngine
             foreach (var s in scheduled.Where(s => s.at <= Time.time).ToList())
             {
                 scheduled.Remove(s);
-                if (s.owner is null || s.owner != null) Guard(s.action);
+                if (s.owner is null || !s.owner.destroyed) Guard(s.action);
             }
             foreach (Tweener t in tweens.ToList())
                 if (t.target == null || t.Step(Time.deltaTime)) tweens.Remove(t);

@@ -65,7 +65,7 @@ namespace UnityEngine
             return value;
         }
 
-        public static void Destroy(Object obj) => (obj as GameObject ?? ((Component)obj).gameObject).DestroyNow();
+        public static void Destroy(Object obj) => ((GameObject)obj).DestroyNow();
 
         public static void Destroy(Object obj, float t) => Player.Schedule(t, null, () => Destroy(obj));
 
