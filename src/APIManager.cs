@@ -75,10 +75,11 @@ public class APIManager : MonoBehaviour
 
     private IEnumerator WaitFor<T>(Task<T> task, Action<T> onSuccess, Action<string> onError)
     {
-        while (!task.IsCompleted)
+        // As with a web request, the callback comes in a later frame, never during the call.
+        do
         {
             yield return null;
-        }
+        } while (!task.IsCompleted);
         if (task.IsCompletedSuccessfully)
         {
             onSuccess?.Invoke(task.Result);

@@ -6,6 +6,8 @@ import functools, http.server, os, sys, time
 
 
 class Handler(http.server.SimpleHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"  # serves the next request on a connection that the client keeps
+
     def copyfile(self, source, outputfile):
         while chunk := source.read(16384):
             outputfile.write(chunk)

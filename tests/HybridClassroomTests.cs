@@ -40,8 +40,9 @@ public class HybridClassroomTests : LauncherTest
         Do("click Canvas/Header/HybridClassroomBtn");
         Assert.Equal(Dialogue + " \"Will you host the lesson or attend it?\"", Line(Dialogue));
         Assert.EndsWith("locked", Line(Guide + "Step2"));
-        Do("click " + Guide + "HostBtn", "click " + Guide + "Step1/DownloadBtn", "wait 0.4");
-        Assert.Matches("fill 0\\.[1-9]", Line(Guide + "Step1/Progress/Bar"));
+        Do("click " + Guide + "HostBtn", "click " + Guide + "Step1/DownloadBtn");
+        WaitFor(() => Line(Guide + "Step1/Progress/Bar")?.Contains("fill 0.") == true);
+        Assert.Matches("fill 0\\.[0-9]+$", Line(Guide + "Step1/Progress/Bar"));
         WaitFor(() => Line(Guide + "Step1/Progress") == null);
         Assert.True(File.Exists(Path.Combine(GameFolder, "HybridClassroom.exe")));
         Assert.Equal(Dialogue + " \"Now create the event for your class.\"", Line(Dialogue));

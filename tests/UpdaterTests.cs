@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +13,8 @@ public class UpdaterTests : LauncherTest
         Start();
         WaitFor(() => Line(Popup + "Message1") != null);
         Assert.Contains("New update available on launcher! / Do you want to update? / File size: 160004", Line(Popup + "Message1"));
-        Do("click " + Popup + "ConfirmBtn", "wait 0.4");
+        Do("click " + Popup + "ConfirmBtn");
+        WaitFor(() => Regex.IsMatch(Line(UpdateUI + "Percent") ?? "", "\"[1-9][0-9]?%\""));
         Assert.Matches("Percent \"[1-9][0-9]?%\"", Line(UpdateUI + "Percent"));
         Assert.StartsWith(UpdateUI + "Status \"Updating", Line(UpdateUI + "Status"));
         WaitFor(() => Line(Popup + "Message1") != null);
