@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(float at, MonoBehaviour owner, Action action)> scheduled = new List<(float, MonoBehaviour, Action)>();
         static readonly List<Tweener> tweens = new List<Tweener>();
+        static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double lastFrame;
         static int frameCount;
@@ -82,16 +83,17 @@ namespace UnityEngine
         /// <summary>Calls a message method (private ones too); one that returns IEnumerator runs as a coroutine.</summary>
         internal static void Send(MonoBehaviour b, string message)
         {
-            for (Type t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            if (!messages.TryGetValue((b.GetType(), message), out MethodInfo m))
             {
-                MethodInfo m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, Type.EmptyTypes);
-                if (m == null) continue;
+                for (Type t = b.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, Type.EmptyTypes);
+                messages[(b.GetType(), message)] = m;
+            }
+            if (m != null)
                 Guard(() =>
                 {
                     if (m.Invoke(b, null) is IEnumerator routine) b.StartCoroutine(routine);
                 });
-                return;
-            }
         }
 
         /// <summary>An exception is logged and the frame goes on, as in Unity.</summary>
