@@ -19,7 +19,8 @@ public class HybridClassroomTests : LauncherTest
     public void HybridClassroomPage_ShowsTheGameAndCarousel_CreateEventInTheWebViewAndBack()
     {
         Start();
-        Do("click Canvas/Header/HybridClassroomBtn", "wait 0.5");
+        Do("click Canvas/Header/HybridClassroomBtn");
+        WaitFor(() => Screen.Count(l => l.Contains("picture 640x360")) == 2);
         Assert.Equal("Canvas/HybridClassroomTab/Game/Name \"Hybrid Classroom\"", Line("Canvas/HybridClassroomTab/Game/Name"));
         Assert.Contains("One lesson for the pupils", Line("Canvas/HybridClassroomTab/Description"));
         string[] media = Screen.Where(l => l.StartsWith("Canvas/HybridClassroomTab/Carousel/Items/")).ToArray();
