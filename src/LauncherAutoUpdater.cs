@@ -82,7 +82,7 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>
     {
         _latestVersion = Singleton<PlatformDirectoryManager>.Instance.ExtractVersionFromURl(GetDownloadUrl(_metaData));
 
-        if (int.Parse(_downloadedVersion.Substring(1)) < int.Parse(_latestVersion.Substring(1)))
+        if (ParseVersion(_downloadedVersion.Substring(1)) < ParseVersion(_latestVersion.Substring(1)))
         {
             ShowConfirmationPopup($"New update available on launcher!\nDo you want to update?\nFile size: {_metaData.Launcher.downloadSize}", () =>
             {
@@ -90,6 +90,13 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>
                 DownloadAndInstallUpdate(GetDownloadUrl(_metaData));
             });
         }
+    }
+
+    // "2", "1.4.2": missing parts count as 0.
+    private static Version ParseVersion(string version)
+    {
+        var parts = (version + ".0.0.0").Split('.');
+        return new Version(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3]));
     }
 
     private string GetDownloadUrl(ContentMetadata metadata)

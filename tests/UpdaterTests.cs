@@ -40,6 +40,15 @@ public class UpdaterTests : LauncherTest
     }
 
     [Fact]
+    public void Update_DottedVersionIsComparedByItsParts()
+    {
+        Application.version = "1.4.2";
+        Start();
+        WaitFor(() => Line(Popup + "Message1") != null);
+        Assert.Contains("New update available", Line(Popup + "Message1"));
+    }
+
+    [Fact]
     public void Update_FailedDownloadShowsTheErrorAndAClose()
     {
         Start();
