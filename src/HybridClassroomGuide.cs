@@ -112,6 +112,11 @@ public class HybridClassroomGuide : MonoBehaviour, IThemeObserver
         RefreshUI();
     }
 
+    private void OnDestroy()
+    {
+        Singleton<ThemeManager>.Instance.Unregister(this);
+    }
+
     private void EnableDialougeBox()
     {
         _isPlayed = LoadPlayerPrefs(HC_PLAYED);

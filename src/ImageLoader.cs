@@ -32,6 +32,7 @@ public class ImageLoader
         else
         {
             Debug.LogError("Failed to load image.");
+            Object.Destroy(texture);
             return null;
         }
     }
@@ -39,7 +40,7 @@ public class ImageLoader
     private static Texture2D ResizeTexture(Texture2D source, int maxWidth, int maxHeight)
     {
         var aspect = (float)source.width / source.height;
-        if (source.width > source.height)
+        if ((float)maxWidth / source.width < (float)maxHeight / source.height)
         {
             maxHeight = Mathf.RoundToInt(maxWidth / aspect);
         }
@@ -55,6 +56,7 @@ public class ImageLoader
         resizedTexture.Apply();
         RenderTexture.active = null;
         RenderTexture.ReleaseTemporary(rt);
+        Object.Destroy(source);
         return resizedTexture;
     }
 }

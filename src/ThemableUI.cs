@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Recolours its Image with the theme's surface colour until Unregister, which also keeps a later
-/// Awake from registering it.
+/// Recolours its Image with the theme's surface colour until Unregister or destroy. Unregister
+/// also keeps a later Awake from registering it.
 /// </summary>
 public class ThemableUI : MonoBehaviour, IThemeObserver
 {
@@ -25,6 +25,11 @@ public class ThemableUI : MonoBehaviour, IThemeObserver
     public void Unregister()
     {
         _isRegistered = false;
+        ThemeManager.Instance.Unregister(this);
+    }
+
+    private void OnDestroy()
+    {
         ThemeManager.Instance.Unregister(this);
     }
 }

@@ -65,7 +65,11 @@ namespace UnityEngine
             return value;
         }
 
-        public static void Destroy(Object obj) => ((GameObject)obj).DestroyNow();
+        public static void Destroy(Object obj)
+        {
+            if (obj is GameObject gameObject) gameObject.DestroyNow();
+            else obj.destroyed = true;
+        }
 
         public static void Destroy(Object obj, float t) => Player.Schedule(t, null, () => Destroy(obj));
 
