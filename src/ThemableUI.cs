@@ -30,6 +30,6 @@ public class ThemableUI : MonoBehaviour, IThemeObserver
 
     private void OnDestroy()
     {
-        ThemeManager.Instance.Unregister(this);
+        Unregister();
     }
 }
