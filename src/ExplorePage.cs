@@ -36,7 +36,7 @@ public class ExplorePage : MonoBehaviour
     /// Lookup is by Content.Equals, which compares GameName, so two entries with the same name
     /// resolve to the first tile. Returns null when nothing matches.
     /// </summary>
-    public ExploreItem GetExploreItemByIndex(Content content)
+    public ExploreItem GetExploreItemByContent(Content content)
     {
         foreach (ExploreItem exploreItem in _exploreItems)
         {

@@ -110,7 +110,7 @@ public class CatalogueTests : LauncherTest
         Start();
         ExplorePage page = Find<ExplorePage>();
         ExploreItem tile = Tile("Space Math");
-        Assert.Same(tile, page.GetExploreItemByIndex(tile.GetContent()));
+        Assert.Same(tile, page.GetExploreItemByContent(tile.GetContent()));
         tile.transform.SetSiblingIndex(0);
         page.SortExploreItems();
         Assert.Same(tile.transform, tile.transform.parent.GetChild(3));
