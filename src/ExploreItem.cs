@@ -122,10 +122,9 @@ public class ExploreItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
             else
             {
                 // Show warning when max limit is reached
-                Transform trans = GetTopParent(transform);
                 // Parented to the root of the hierarchy so the warning is drawn over the whole
                 // screen rather than clipped inside the scrolling list.
-                Instantiate<PopUpText>(_popUpText, trans)
+                Instantiate(_popUpText, GetTopParent(transform))
                     .Show("To select more games please upgrade your subscription", -350);
 
                 _isToggleChangingProgrammatically = true;
@@ -218,7 +217,7 @@ public class ExploreItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     /// </summary>
     public Transform GetTopParent(Transform child)
     {
-        Transform top = child.transform;
+        Transform top = child;
         while (top.parent != null)
         {
             top = top.parent;

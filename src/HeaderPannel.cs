@@ -89,7 +89,6 @@ public class HeaderPannel : MonoBehaviour, IThemeObserver
     /// </summary>
     public void LoadProfilePic(string userId)
     {
-        var image = new ImageLoader();
         //Get avatar of provided userid
         string url = $"{Singleton<APIConfig>.Instance.GetEndpoint("members")}{userId}/avatar";
         Singleton<APIManager>.Instance.GetRequest(url, null, (onSuccess) =>
@@ -252,9 +251,7 @@ public class HeaderPannel : MonoBehaviour, IThemeObserver
     public void ResetSettings()
     {
         PlayerPrefs.DeleteAll();
-        LoginManager loginManager = Singleton<LoginManager>.Instance;
-
-        loginManager.LogOut();
+        Singleton<LoginManager>.Instance.LogOut();
     }
 
     public void OpenReportBugWebPage()

@@ -10,8 +10,7 @@ public class ImageLoader
     private static Sprite ConvertToSprite(byte[] data, int? maxWidth, int? maxHeight)
     {
         var texture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
-        var success = texture.LoadImage(data);
-        if (success)
+        if (texture.LoadImage(data))
         {
             var originalWidth = texture.width;
             var originalHeight = texture.height;

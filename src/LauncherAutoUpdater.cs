@@ -222,16 +222,15 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>
     public void CreateWindowsUpdateScript(string updaterScriptPath)
     {
         string guid = "{3166B86A-2149-442E-BD31-0A2FCCC733C2}";
-        var updatedFile = _updatePackagePath;
         string appExecutable = "Launcher.exe";
-        Debug.Log(" Installer path= " + updatedFile + " appExecutable= " + appExecutable);
+        Debug.Log(" Installer path= " + _updatePackagePath + " appExecutable= " + appExecutable);
 
 
         using (StreamWriter writer = new StreamWriter(updaterScriptPath))
         {
             writer.WriteLine("@echo off");
             writer.WriteLine("setlocal enabledelayedexpansion");
-            writer.WriteLine("set \"INSTALLER_PATH=" + updatedFile + "\"");
+            writer.WriteLine("set \"INSTALLER_PATH=" + _updatePackagePath + "\"");
             writer.WriteLine("set \"APP_NAME=" + appExecutable + "\"");
             writer.WriteLine("set \"APP_GUID=" + guid + "\"");
 
