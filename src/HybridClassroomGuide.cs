@@ -122,7 +122,7 @@ public class HybridClassroomGuide : MonoBehaviour, IThemeObserver
         _isPlayed = LoadPlayerPrefs(HC_PLAYED);
         if (_isPlayed)
         {
-            _dialougeBox.gameObject.SetActive(false);
+            _dialougeBox.SetActive(false);
             _blackScreen.SetActive(false);
             PlayerPrefs.SetInt(HC_EVENT, 1);
             PlayerPrefs.SetInt(HC_PLAYED, 1);
@@ -146,7 +146,7 @@ public class HybridClassroomGuide : MonoBehaviour, IThemeObserver
         RefreshUI();
         _hostEventBtn.GetComponent<Image>().color = _defaultColor;
         _attendEventBtn.GetComponent<Image>().color = _disableColor;
-        _createEventStep.gameObject.SetActive(true);
+        _createEventStep.SetActive(true);
         _step3txt.text = "3. ";
     }
 
@@ -161,7 +161,7 @@ public class HybridClassroomGuide : MonoBehaviour, IThemeObserver
         RefreshUI();
         _hostEventBtn.GetComponent<Image>().color = _disableColor;
         _attendEventBtn.GetComponent<Image>().color = _defaultColor;
-        _createEventStep.gameObject.SetActive(false);
+        _createEventStep.SetActive(false);
         _step3txt.text = "2. ";
     }
 
@@ -203,13 +203,13 @@ public class HybridClassroomGuide : MonoBehaviour, IThemeObserver
                 if (result)
                 {
                     _downloadProgressbar.transform.parent.gameObject.SetActive(false);
-                    _updateIndicator.gameObject.SetActive(false);
+                    _updateIndicator.SetActive(false);
                     RefreshUI();
                 }
                 else
                 {
                     _downloadProgressbar.transform.parent.gameObject.SetActive(false);
-                    _updateIndicator.gameObject.SetActive(true);
+                    _updateIndicator.SetActive(true);
                     RefreshUI();
                 }
             });
