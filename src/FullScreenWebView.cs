@@ -28,9 +28,9 @@ public class FullScreenWebView : MonoBehaviour
         yield return null;
         if (_aLWebView == null)
         {
-            WebViewFactory.GetWebView(callback =>
+            WebViewFactory.GetWebView(webView =>
             {
-                _aLWebView = callback;
+                _aLWebView = webView;
 
                 _aLWebView.LoadURL(url);
 
